@@ -989,6 +989,12 @@ namespace CircuitDesigner
                                 if (frm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                                 {
                                     // Remove all connections if IO is altered; too complex to maintain links
+                                    // The wires leave the far ends and the circuit too, not only the chip.
+                                    List<Elements.Connection> dropped = new List<Elements.Connection>();
+                                    if (ic.InputFields.Count != frm.InputFields.Count) dropped.AddRange(ic.Inputs);
+                                    if (ic.OutputFields.Count != frm.OutputFields.Count) dropped.AddRange(ic.Outputs);
+                                    foreach (Elements.Connection con in dropped)
+                                        if (con != null) { con.Disconnect(); Connections.Remove(con); }
                                     if (ic.InputFields.Count != frm.InputFields.Count) ic.Inputs.Clear();
                                     if (ic.OutputFields.Count != frm.OutputFields.Count) ic.Outputs.Clear();
                                    
