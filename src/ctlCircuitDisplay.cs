@@ -192,7 +192,7 @@ namespace CircuitDesigner
                 _MagnificationFactor = value;
                 hscroll.Value = 0;
                 vscroll.Value = 0;
-                UpdateSize();
+                Redraw();
             }
         }
 

@@ -230,7 +230,7 @@ namespace CircuitDesigner
                     strBuilder.Append(outputs[i].ToString());
                 }
                 strBuilder.AppendLine();
-            } while (IncrPerm(inputs));
+            } while (inputs.Count > 0 && IncrPerm(inputs));
             txtTable.Text = strBuilder.ToString();
             int len = txtTable.Text.Length;
             // Alternate columns are shaded grey and white. On each non-newline character, i jumps

@@ -301,6 +301,22 @@ namespace CircuitDesigner.Tests
         }
 
         [Fact]
+        public void UseMode_RunsACircuitWithNoInput()
+        {
+            using (Designer d = new Designer())
+            {
+                d.Place("Gate Nand", 200, 140);
+                d.Place("Output", 300, 140);
+                d.Connect(200, 140, 300, 140);
+                d.MainMenu("Use");
+
+                // A Nand of no inputs is off, as GateNand.Gate gives false for an empty list.
+                Assert.False(d.IsOn("1"));
+                Assert.Equal(new[] { " 1", " 0" }, d.Table);
+            }
+        }
+
+        [Fact]
         public void TruthTable_ListsEveryInputCombination()
         {
             using (Designer d = new Designer())
@@ -330,23 +346,27 @@ namespace CircuitDesigner.Tests
         }
 
         [Fact]
-        public void Zoom_ScalesClicksAndScrollRange()
+        public void Zoom_RedrawsAndScalesClicksAndScrollRange()
         {
             using (Designer d = new Designer())
             {
                 ScrollBar hscroll = (ScrollBar)d.Find("hscroll");
+                d.Place("Input", 100, 100);
                 d.MainMenu("Zoom in");
                 Assert.Equal(2f, d.Display.MagnificationFactor);
-                d.Place("Input", 200, 200);
-                Assert.Equal(new Point(100, 100), d.Single<Input>().point);
-                Assert.Equal(130 * 2 + 50, hscroll.Maximum);
+                // The left edge of the input's box, at x 85, is drawn at twice the size at once.
+                Assert.Equal(Color.Black.ToArgb(), d.Display.RenderBmp.GetPixel(170, 190).ToArgb());
+                d.Place("Input", 400, 400);
+                Assert.Equal(new Point(200, 200), d.Elements.OfType<Input>().Last().point);
+                Assert.Equal(230 * 2 + 50, hscroll.Maximum);
 
                 d.MainMenu("Zoom out");
                 d.MainMenu("Zoom out");
                 Assert.Equal(0.5f, d.Display.MagnificationFactor);
                 d.MainMenu("100%");
                 Assert.Equal(1f, d.Display.MagnificationFactor);
-                Assert.Equal(130 + 50, hscroll.Maximum);
+                Assert.Equal(Color.Black.ToArgb(), d.Display.RenderBmp.GetPixel(85, 95).ToArgb());
+                Assert.Equal(230 + 50, hscroll.Maximum);
             }
         }
 
