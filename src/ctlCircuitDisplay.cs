@@ -1084,6 +1084,7 @@ namespace CircuitDesigner
             if (RenderBmp != null)
             {
                 picRender.Image = null;
+                RenderBmp_g.Dispose();
                 RenderBmp.Dispose();
             }
 
@@ -1162,10 +1163,11 @@ namespace CircuitDesigner
             // Magnify scene
             Matrix myMatrix = new Matrix(MagnificationFactor, 0, 0, MagnificationFactor, -ShowRegion_Point.X, -ShowRegion_Point.Y);
             RenderBmp_g.Transform = myMatrix;
+            myMatrix.Dispose();
             RenderBmp_g.SmoothingMode = SmoothingMode.AntiAlias;
 
             // Draw grid
-            Pen gridPen = new Pen(new SolidBrush(Color.LightGray));
+            Pen gridPen = Pens.LightGray;
 
             // Grid lines start at the snapped left edge of the visible area in circuit units and
             // stop at its right edge, so only the visible lines are drawn.
@@ -1176,7 +1178,7 @@ namespace CircuitDesigner
                 RenderBmp_g.DrawLine(gridPen, (int)(ShowRegion_Point.X / MagnificationFactor), y, (int)(ShowRegion_SizePoint.X / MagnificationFactor), y);
 
             //Draw picture
-            Pen RedPen = new Pen(Brushes.Red), BlackPen = new Pen(Brushes.Black);
+            Pen RedPen = Pens.Red, BlackPen = Pens.Black;
             foreach (Elements.Element el in SelectedElements)
             {
                 Point tmp = el.point;
@@ -1204,7 +1206,7 @@ namespace CircuitDesigner
                 if (Action == CurrentAction.SegmentsClear) sss = "Click on a connection to clear its segments";
                 if (Action == CurrentAction.SegmentAdd) sss = "Click a point on a connection to segment";
 
-                if (sss != "") RenderBmp_g.DrawString(sss, new Font("Arial", 14), Brushes.Black, (int)(ShowRegion_Point.X / MagnificationFactor), (int)(ShowRegion_Point.Y / MagnificationFactor));
+                if (sss != "") using (Font font = new Font("Arial", 14)) RenderBmp_g.DrawString(sss, font, Brushes.Black, (int)(ShowRegion_Point.X / MagnificationFactor), (int)(ShowRegion_Point.Y / MagnificationFactor));
             }
 
             // Done, represent
@@ -1239,7 +1241,7 @@ namespace CircuitDesigner
                     }
 
                 if (el.Name != "" && el.GetType() != typeof(Elements.Label))
-                    RenderBmp_g.DrawString(el.Name, new Font("Arial", 12), Brushes.Black, el.point.X - el.extents.X / 2, el.point.Y - el.extents.Y / 2);
+                    using (Font font = new Font("Arial", 12)) RenderBmp_g.DrawString(el.Name, font, Brushes.Black, el.point.X - el.extents.X / 2, el.point.Y - el.extents.Y / 2);
             }
             foreach (Elements.Connection con in Connections)
             {

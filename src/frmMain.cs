@@ -50,7 +50,7 @@ namespace CircuitDesigner
             {
                 g.Clear(Color.White);
                 g.TranslateTransform(margin.X - minx, margin.Y - miny);
-                circuitDisplay.DrawCircuit(g, new Pen(Brushes.Red), new Pen(Brushes.Black));
+                circuitDisplay.DrawCircuit(g, Pens.Red, Pens.Black);
                 bmp.Save(path, ImageFormat.Png);
             }
         }

@@ -399,14 +399,19 @@ namespace CircuitDesigner.Tests
                 Designer.OnDialog<frmName>(f => Designer.Press(f, "button1"));
                 d.Click(400, 300);
                 Assert.Equal("", d.Single<Input>().Name);
+                d.Place("Splitter", 300, 400);
+                d.Place("Output", 340, 440);
 
                 d.MainMenu("Clean up");
+                d.MainMenu("Clean up");
 
-                Assert.Equal(new[] { "Output", "Input" }, d.Elements.Select(e => e.GetType().Name));
+                Assert.Equal(new[] { "Output", "Input", "Splitter", "Output" }, d.Elements.Select(e => e.GetType().Name));
+                Assert.Equal(8, d.Single<CircuitDesigner.Elements.Splitter>().OutputPoints.Count);
+                Assert.Single(d.Elements.Single(e => e.Name == "2").InputPoints);
                 Assert.Equal("A", d.Single<Input>().Name);
-                Assert.Equal(new Point(60, 60), d.Single<Output>().point);
+                Assert.Equal(new Point(60, 60), d.Elements.Single(e => e.Name == "1").point);
                 Assert.Equal(new Point(160, 60), d.Single<Input>().point);
-                Assert.Equal(new[] { new Point(15, 0) }, d.Single<Output>().InputPoints);
+                Assert.Equal(new[] { new Point(15, 0) }, d.Elements.Single(e => e.Name == "1").InputPoints);
                 Assert.Equal(new[] { new Point(-15, 0) }, d.Single<Input>().OutputPoints);
             }
         }

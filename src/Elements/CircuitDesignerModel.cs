@@ -99,8 +99,8 @@ namespace CircuitDesigner.Elements
                     {
                         if ((i != j) && (Inputs[j] != null))
                         {
-                            Point io1_p = new Point(Inputs[i].GetOther(this).point.X + InputPoints[i].X, Inputs[i].GetOther(this).point.Y + InputPoints[i].Y);
-                            Point io2_p = new Point(Inputs[j].GetOther(this).point.X + InputPoints[j].X, Inputs[j].GetOther(this).point.Y + InputPoints[j].Y);
+                            Point io1_p = Inputs[i].GetOther(this).point;
+                            Point io2_p = Inputs[j].GetOther(this).point;
                             if (Inputs[i].Keypoints.Count > 0)
                             {
                                 if (this == Inputs[i].A)
@@ -311,7 +311,8 @@ namespace CircuitDesigner.Elements
                         MinDist = dist;
                         SelectedPoint = a;
                         // previndex is the keypoint insertion index that puts a new bend point
-                        // after a. IndexOf returns -1 for the pin endpoint io1_p, which gives 0.
+                        // after a. IndexOf returns -1 for the pin endpoint io1_p, which gives 0; the far
+                        // pin io2_p gives the end of the list.
                         previndex = Keypoints.IndexOf(a) + 1;
                     }
                 }
@@ -324,7 +325,7 @@ namespace CircuitDesigner.Elements
                     {
                         MinDist = dist;
                         SelectedPoint = b;
-                        previndex = Keypoints.IndexOf(b) + 1;
+                        previndex = (k == points.Count - 2) ? Keypoints.Count : Keypoints.IndexOf(b) + 1;
                     }
                 }
                 else
@@ -389,9 +390,8 @@ namespace CircuitDesigner.Elements
                 if (proj <= 0.0f)
                 {
                     float d = (ap.X * ap.X) + (ap.Y * ap.Y);
-                    // A zero distance from an endpoint is skipped, so a point sitting exactly on a
-                    // vertex falls through to the other segments' results.
-                    if (d > 0)
+                    // A point sitting exactly on a vertex gives a zero distance, which counts as a hit.
+                    if (d >= 0)
                     {
                         MinDist = Math.Min(MinDist, (float)Math.Sqrt((float)d));
                     }
@@ -400,7 +400,7 @@ namespace CircuitDesigner.Elements
                 {
                     ap = Point.Subtract(pt, new Size(b));
                     float d = (ap.X * ap.X) + (ap.Y * ap.Y);
-                    if (d > 0)
+                    if (d >= 0)
                     {
                         MinDist = Math.Min(MinDist, (float)Math.Sqrt((float)d));
                     }
@@ -444,7 +444,7 @@ namespace CircuitDesigner.Elements
             Point io2_p = B.InputPoints[B_index];
             io2_p.X += B.point.X;
             io2_p.Y += B.point.Y;
-            Pen p = new Pen(ShowOn?Brushes.Red:Brushes.Black);
+            Pen p = ShowOn ? Pens.Red : Pens.Black;
             if (Keypoints == null || Keypoints.Count == 0)
             {
                 g.DrawLine(p, io1_p, io2_p);
@@ -511,8 +511,7 @@ namespace CircuitDesigner.Elements
         }
 
         /// <summary>
-        /// This never returns 0, so a sort puts longer connections first with no stable order for
-        /// equal lengths.
+        /// A sort puts longer connections first; equal lengths compare as 0.
         /// </summary>
         public int CompareTo(object obj)
         {
@@ -520,6 +519,10 @@ namespace CircuitDesigner.Elements
             if(other.LengthSq() > this.LengthSq())
             {
                 return 1;
+            }
+            if(other.LengthSq() == this.LengthSq())
+            {
+                return 0;
             }
             return -1;
         }

@@ -17,10 +17,14 @@ namespace CircuitDesigner.Elements
             SetPoints();
         }
         /// <summary>
-        /// Appends to the point lists rather than replacing them.
+        /// Replaces the point lists with the default pin.
         /// </summary>
         private void SetPoints()
         {
+            DefaultInputPoints = new List<Point>();
+            DefaultOutputPoints = new List<Point>();
+            InputPoints = new List<Point>();
+            OutputPoints = new List<Point>();
             DefaultOutputPoints.Add(new Point(extents.X / 2, 0));
             InputPoints.AddRange(DefaultInputPoints);
             OutputPoints.AddRange(DefaultOutputPoints);
@@ -28,7 +32,7 @@ namespace CircuitDesigner.Elements
 
         public override void Render(Graphics g, bool ShowOn)
         {
-            Pen pen = new Pen(ShowOn ? Brushes.Red : Brushes.Black);
+            Pen pen = ShowOn ? Pens.Red : Pens.Black;
             g.DrawRectangle(pen, point.X - extents.X / 2, point.Y - extents.Y / 2, extents.X, extents.Y);
         }
 
@@ -65,9 +69,9 @@ namespace CircuitDesigner.Elements
             else
             {
                 if (other.Y < 0)
-                    OutputPoints.Add(new Point(0, extents.X / 2));
+                    OutputPoints.Add(new Point(0, extents.Y / 2));
                 else
-                    OutputPoints.Add(new Point(0, -extents.X / 2));
+                    OutputPoints.Add(new Point(0, -extents.Y / 2));
             }
         }
     }

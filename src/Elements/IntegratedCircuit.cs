@@ -85,7 +85,8 @@ namespace CircuitDesigner.Elements
         {
             Bitmap b = new Bitmap(1,1);
             Graphics g = Graphics.FromImage(b);
-            SizeF size = g.MeasureString(text, new Font("Arial", 12));
+            Font titleFont = new Font("Arial", 12), fieldFont = new Font("Arial", 10);
+            SizeF size = g.MeasureString(text, titleFont);
             extents = new Point((int)size.Width, (int)size.Height);
             extents.Y += 5;
 
@@ -103,7 +104,7 @@ namespace CircuitDesigner.Elements
             if (InputFields.Count > OutputFields.Count)
                 for (int iter = 0; iter < InputFields.Count; iter++)
                 {
-                    size = g.MeasureString(text, new Font(InputFields[iter], 10));
+                    size = g.MeasureString(text, fieldFont);
                     extents.Y += (int)size.Height;
                     charH = (int)size.Height;
                     char_w = (int)size.Width;
@@ -111,7 +112,7 @@ namespace CircuitDesigner.Elements
             else
                 for (int iter = 0; iter < OutputFields.Count; iter++)
                 {
-                    size = g.MeasureString(text, new Font(OutputFields[iter], 10));
+                    size = g.MeasureString(text, fieldFont);
                     extents.Y += (int)size.Height;
                     charH = (int)size.Height;
                     char_w = (int)size.Width;
@@ -134,7 +135,9 @@ namespace CircuitDesigner.Elements
             OutputPoints.AddRange(DefaultOutputPoints);
 
             // The 1x1 bitmap exists only to get a Graphics for measuring, so both are disposed
-            // here.
+            // here, with the fonts.
+            titleFont.Dispose();
+            fieldFont.Dispose();
             g.Dispose();
             b.Dispose();
         }
@@ -145,23 +148,26 @@ namespace CircuitDesigner.Elements
         /// </summary>
         public override void Render(Graphics g, bool ShowOn)
         {
-            g.DrawString(text, new Font("Arial", 12), Brushes.Black, point.X - extents.X / 2, point.Y - extents.Y / 2);
-            SizeF size = g.MeasureString(text, new Font("Arial", 12));
+            Font titleFont = new Font("Arial", 12), fieldFont = new Font("Arial", 10);
+            g.DrawString(text, titleFont, Brushes.Black, point.X - extents.X / 2, point.Y - extents.Y / 2);
+            SizeF size = g.MeasureString(text, titleFont);
             int y_begin = (int)size.Height + 5;
             for (int iter = 0; iter < InputFields.Count; iter++)
             {
                 int y = y_begin + (int)((extents.Y - y_begin) * (float)iter / InputFields.Count);
-                g.DrawString(InputFields[iter], new Font("Arial", 10), Brushes.Black, ctlCircuitDisplay.SnapTo(point.X - extents.X / 2, 5), ctlCircuitDisplay.SnapTo(point.Y - extents.Y / 2 + y, 5));
+                g.DrawString(InputFields[iter], fieldFont, Brushes.Black, ctlCircuitDisplay.SnapTo(point.X - extents.X / 2, 5), ctlCircuitDisplay.SnapTo(point.Y - extents.Y / 2 + y, 5));
             }
             for (int iter = 0; iter < OutputFields.Count; iter++)
             {
                 int y = y_begin + (int)((extents.Y - y_begin) * (float)iter / OutputFields.Count);
                 // The width is measured in size 12 while the text is drawn in size 10, which
                 // leaves slack at the right edge.
-                size = g.MeasureString(OutputFields[iter], new Font("Arial", 12));
-                g.DrawString(OutputFields[iter], new Font("Arial", 10), Brushes.Black, ctlCircuitDisplay.SnapTo(point.X + extents.X / 2 - (int)size.Width, 5), ctlCircuitDisplay.SnapTo(point.Y - extents.Y / 2 + y, 5));
+                size = g.MeasureString(OutputFields[iter], titleFont);
+                g.DrawString(OutputFields[iter], fieldFont, Brushes.Black, ctlCircuitDisplay.SnapTo(point.X + extents.X / 2 - (int)size.Width, 5), ctlCircuitDisplay.SnapTo(point.Y - extents.Y / 2 + y, 5));
             }
-            g.DrawRectangle(new Pen(Brushes.Black), point.X - extents.X / 2, point.Y - extents.Y / 2, extents.X, extents.Y);
+            g.DrawRectangle(Pens.Black, point.X - extents.X / 2, point.Y - extents.Y / 2, extents.X, extents.Y);
+            titleFont.Dispose();
+            fieldFont.Dispose();
         }
 
         /// <summary>

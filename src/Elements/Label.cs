@@ -24,9 +24,11 @@ namespace CircuitDesigner.Elements
         /// </summary>
         public override void Render(Graphics g, bool ShowOn)
         {
-            SizeF size = g.MeasureString(Name, new Font("Arial", 12));
+            Font font = new Font("Arial", 12);
+            SizeF size = g.MeasureString(Name, font);
             extents = new Point((int)size.Width, (int)size.Height);
-            g.DrawString(Name, new Font("Arial", 12), Brushes.Black, point.X - extents.X / 2, point.Y - extents.Y / 2);
+            g.DrawString(Name, font, Brushes.Black, point.X - extents.X / 2, point.Y - extents.Y / 2);
+            font.Dispose();
         }
     }
 }

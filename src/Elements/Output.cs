@@ -17,6 +17,10 @@ namespace CircuitDesigner.Elements
 
 		private void SetPoints()
 		{
+			DefaultInputPoints = new List<Point>();
+			DefaultOutputPoints = new List<Point>();
+			InputPoints = new List<Point>();
+			OutputPoints = new List<Point>();
 			DefaultInputPoints.Add(new Point(-extents.X / 2, 0)); //input is on the left
 			InputPoints.AddRange(DefaultInputPoints);
 			OutputPoints.AddRange(DefaultOutputPoints);
@@ -24,7 +28,7 @@ namespace CircuitDesigner.Elements
 
 		public override void Render(Graphics g, bool ShowOn)
 		{
-			Pen p = new Pen((ShowOn ? Brushes.Red : Brushes.Black));
+			Pen p = ShowOn ? Pens.Red : Pens.Black;
 			g.DrawRectangle(p,
 				point.X - (extents.X / 2), point.Y - (extents.Y / 2),
 				extents.X, extents.Y);
@@ -60,9 +64,9 @@ namespace CircuitDesigner.Elements
 			else
 			{
 				if (offset.Y < 0)
-					InputPoints.Add(new Point(0, extents.X / 2));
+					InputPoints.Add(new Point(0, extents.Y / 2));
 				else
-					InputPoints.Add(new Point(0, -extents.X / 2));
+					InputPoints.Add(new Point(0, -extents.Y / 2));
 			}
 		}
 	}

@@ -18,6 +18,10 @@ namespace CircuitDesigner.Elements
 
 		private void SetPoints()
 		{
+			DefaultInputPoints = new List<Point>();
+			DefaultOutputPoints = new List<Point>();
+			InputPoints = new List<Point>();
+			OutputPoints = new List<Point>();
 			DefaultInputPoints.Add(new Point(0, 0));
 			
 			// Eight outputs, all at the centre, set the fan-out limit of eight.
@@ -30,14 +34,14 @@ namespace CircuitDesigner.Elements
 
 		public override void OptimizeSelfLayout()
 		{
-			// Layout does not depend on wiring, so this only appends the fixed points again.
+			// Layout does not depend on wiring, so this only sets the fixed points again.
 			SetPoints();
 		}
 
 		
 		public override void Render(Graphics g, bool ShowOn)
 		{
-			Pen p = new Pen((ShowOn ? Brushes.Red : Brushes.Black));
+			Pen p = ShowOn ? Pens.Red : Pens.Black;
 			g.DrawRectangle(p,
 				point.X - (extents.X / 2), point.Y - (extents.Y / 2),
 				extents.X, extents.Y);

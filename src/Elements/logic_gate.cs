@@ -47,7 +47,7 @@ namespace CircuitDesigner.Elements
         public override void Render(Graphics g, bool ShowOn)
         {
             Point p = new Point(point.X - extents.X / 2, point.Y - extents.Y / 2);
-            Pen pen = new Pen(ShowOn ? Brushes.Red : Brushes.Black);
+            Pen pen = ShowOn ? Pens.Red : Pens.Black;
             g.DrawLine(pen, p.X, p.Y, p.X + extents.X / 2, p.Y);
             g.DrawLine(pen, p.X, p.Y, p.X, p.Y + extents.Y);
             g.DrawLine(pen, p.X, p.Y + extents.Y, p.X + extents.X / 2, p.Y + extents.Y);
@@ -105,7 +105,7 @@ namespace CircuitDesigner.Elements
         {
             int w = extents.X / 2;
             Point p = new Point(point.X - extents.X / 2, point.Y - extents.Y / 2);
-            Pen pen = new Pen(ShowOn ? Brushes.Red : Brushes.Black);
+            Pen pen = ShowOn ? Pens.Red : Pens.Black;
             g.DrawLine(pen, p.X, p.Y, p.X + w, p.Y);
             g.DrawLine(pen, p.X, p.Y, p.X, p.Y + extents.Y);
             g.DrawLine(pen, p.X, p.Y + extents.Y, p.X + w, p.Y + extents.Y);
@@ -161,7 +161,7 @@ namespace CircuitDesigner.Elements
         {
             int w = extents.X / 2 + 30;
             Point p = new Point(point.X - extents.X / 2, point.Y - extents.Y / 2);
-            Pen pen = new Pen(ShowOn ? Brushes.Red : Brushes.Black);
+            Pen pen = ShowOn ? Pens.Red : Pens.Black;
             g.DrawLine(pen, p.X, p.Y, p.X, p.Y + extents.Y);
             g.DrawLine(pen, p.X, p.Y, p.X + w / 2, p.Y + extents.Y / 2);
             g.DrawLine(pen, p.X, p.Y + extents.Y, p.X + w / 2, p.Y + extents.Y / 2);
@@ -214,7 +214,7 @@ namespace CircuitDesigner.Elements
         public override void Render(Graphics g, bool ShowOn)
         {
             Point p = new Point(point.X - extents.X / 2, point.Y - extents.Y / 2);
-            Pen pen = new Pen(ShowOn ? Brushes.Red : Brushes.Black);
+            Pen pen = ShowOn ? Pens.Red : Pens.Black;
             g.DrawLine(pen, p.X, p.Y, p.X + extents.X / 2, p.Y);
             g.DrawLine(pen, p.X, p.Y + extents.Y, p.X + extents.X / 2, p.Y + extents.Y);
             g.DrawCurve(pen, new Point[] { new Point(p.X + extents.X / 2 - 1, p.Y), new Point(p.X + extents.X - 5, p.Y + extents.Y / 4), new Point(p.X + extents.X - 5, p.Y + 3 * extents.Y / 4), new Point(p.X + extents.X / 2 - 1, p.Y + extents.Y) }, 1f);
@@ -269,7 +269,7 @@ namespace CircuitDesigner.Elements
         public override void Render(Graphics g, bool ShowOn)
         {
             Point p = new Point(point.X - extents.X / 2, point.Y - extents.Y / 2);
-            Pen pen = new Pen(ShowOn ? Brushes.Red : Brushes.Black);
+            Pen pen = ShowOn ? Pens.Red : Pens.Black;
             g.DrawLine(pen, p.X, p.Y, p.X + extents.X / 2, p.Y);
             g.DrawLine(pen, p.X, p.Y + extents.Y, p.X + extents.X / 2, p.Y + extents.Y);
             g.DrawCurve(pen, new Point[] { new Point(p.X + extents.X / 2 - 1, p.Y), new Point(p.X + extents.X - 5, p.Y + extents.Y / 4), new Point(p.X + extents.X - 5, p.Y + 3 * extents.Y / 4), new Point(p.X + extents.X / 2 - 1, p.Y + extents.Y) }, 1f);
