@@ -1171,10 +1171,10 @@ namespace CircuitDesigner
 
             // Grid lines start at the snapped left edge of the visible area in circuit units and
             // stop at its right edge, so only the visible lines are drawn.
-            for (int x = SnapTo((int)(ShowRegion_Point.X / MagnificationFactor), (int)GridSize.X); x < (int)(ShowRegion_SizePoint.X / MagnificationFactor); x += (int)GridSize.X)
+            for (int x = SnapTo((int)(ShowRegion_Point.X / MagnificationFactor), GridSize.X); x < (int)(ShowRegion_SizePoint.X / MagnificationFactor); x += GridSize.X)
                 RenderBmp_g.DrawLine(gridPen, x, (int)(ShowRegion_Point.Y/MagnificationFactor), x, (int)(ShowRegion_SizePoint.Y/MagnificationFactor));
 
-            for (int y = SnapTo((int)(ShowRegion_Point.Y / MagnificationFactor), (int)GridSize.Y); y < (int)(ShowRegion_SizePoint.Y / MagnificationFactor); y += (int)GridSize.Y)
+            for (int y = SnapTo((int)(ShowRegion_Point.Y / MagnificationFactor), GridSize.Y); y < (int)(ShowRegion_SizePoint.Y / MagnificationFactor); y += GridSize.Y)
                 RenderBmp_g.DrawLine(gridPen, (int)(ShowRegion_Point.X / MagnificationFactor), y, (int)(ShowRegion_SizePoint.X / MagnificationFactor), y);
 
             //Draw picture
@@ -1279,7 +1279,7 @@ namespace CircuitDesigner
             // Remove empty name labels
             int IterX = -1, IterY = -1;
             for (int ii = 0; ii < GraphElements.Count; ii++)
-                if (GraphElements[ii].GetType() == typeof(Elements.Label) && ((Elements.Label)GraphElements[ii]).Name.Trim() == "")
+                if (GraphElements[ii].GetType() == typeof(Elements.Label) && GraphElements[ii].Name.Trim() == "")
                     GraphElements.RemoveAt(ii--);
 
             // Find smallest x/y at top-left of any item in the circuit

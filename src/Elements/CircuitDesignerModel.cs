@@ -337,7 +337,7 @@ namespace CircuitDesigner.Elements
                     norm.X /= mag;
                     norm.Y /= mag;
                     float dProj = ap.X * norm.X + ap.Y * norm.Y;
-                    float uDist = (float)(Math.Abs(dProj));
+                    float uDist = Math.Abs(dProj);
                     if (uDist < MinDist)
                     {
                         // The chosen point is the foot of the perpendicular, truncated to whole
@@ -393,7 +393,7 @@ namespace CircuitDesigner.Elements
                     // A point sitting exactly on a vertex gives a zero distance, which counts as a hit.
                     if (d >= 0)
                     {
-                        MinDist = Math.Min(MinDist, (float)Math.Sqrt((float)d));
+                        MinDist = Math.Min(MinDist, (float)Math.Sqrt(d));
                     }
                 }
                 else if (proj >= 1.0f)
@@ -402,7 +402,7 @@ namespace CircuitDesigner.Elements
                     float d = (ap.X * ap.X) + (ap.Y * ap.Y);
                     if (d >= 0)
                     {
-                        MinDist = Math.Min(MinDist, (float)Math.Sqrt((float)d));
+                        MinDist = Math.Min(MinDist, (float)Math.Sqrt(d));
                     }
                 }
                 else
@@ -418,7 +418,7 @@ namespace CircuitDesigner.Elements
                     norm.X /= mag;
                     norm.Y /= mag;
                     float dProj = ap.X * norm.X + ap.Y * norm.Y;
-                    MinDist=Math.Min(MinDist, (float)(Math.Abs(dProj)));
+                    MinDist=Math.Min(MinDist, Math.Abs(dProj));
                 }
             }
             // This stays float.MaxValue when no segment produced a distance.

@@ -52,9 +52,9 @@ namespace CircuitDesigner.Elements
             // when this is end B.
             if(Outputs[0].Keypoints.Count > 0)
             {
-                if ((object)this == (object)Outputs[0].A)
+                if (this == Outputs[0].A)
                     other = Point.Subtract(point, new Size(Outputs[0].Keypoints[0]));
-                if ((object)this == (object)Outputs[0].B)
+                if (this == Outputs[0].B)
                     other = Point.Subtract(point, new Size(Outputs[0].Keypoints[Outputs[0].Keypoints.Count-1]));
             }
             // Replaces the pin set by SetPoints with the single chosen pin.

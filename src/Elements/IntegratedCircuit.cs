@@ -283,7 +283,7 @@ namespace CircuitDesigner.Elements
                 return false;
             if (Outputs.Count < 2)
                 return mem_on;
-            if ((object)con == (object)Outputs[1])
+            if (con == Outputs[1])
                 return !mem_on;
             else
                 return mem_on;
@@ -355,7 +355,7 @@ namespace CircuitDesigner.Elements
                 return false;
             if (Outputs.Count < 2)
                 return mem_on;
-            if ((object)con == (object)Outputs[1])
+            if (con == Outputs[1])
                 return !mem_on;
             else
                 return mem_on;
@@ -430,7 +430,7 @@ namespace CircuitDesigner.Elements
                 return false;
             if (Outputs.Count < 2)
                 return mem_on;
-            if ((object)con == (object)Outputs[1])
+            if (con == Outputs[1])
                 return !mem_on;
             else
                 return mem_on;
@@ -493,7 +493,7 @@ namespace CircuitDesigner.Elements
                 return false;
             if (Outputs.Count < 2)
                 return mem_on;
-            if ((object)con == (object)Outputs[1])
+            if (con == Outputs[1])
                 return !mem_on;
             else
                 return mem_on;
