@@ -624,18 +624,18 @@ namespace CircuitDesigner
                 for (int ii = 0; ii < this.GraphElements.Count; ii++)
                 {
                     List<bool> Values = new List<bool>();
-                    Elements.Element eex = this.GraphElements[ii];
-                    foreach (Elements.Connection con in eex.Inputs)
+                    Elements.Element el = this.GraphElements[ii];
+                    foreach (Elements.Connection con in el.Inputs)
                         if (con == null) Values.Add(false);
                         else
                         {
-                            Elements.Element elem = con.GetOther(eex);
+                            Elements.Element elem = con.GetOther(el);
                             if (elem != null)
                                 Values.Add(Circuit_IsOn(elem, con));
                         }
                     // Each element receives its input values in connection order. Any element type
                     // may react to them, not only flip-flops.
-                    eex.UpdateTransientState(Values);
+                    el.UpdateTransientState(Values);
                 }
             }
             //
@@ -1196,17 +1196,17 @@ namespace CircuitDesigner
             // What is the current action
             if (Action != CurrentAction.None)
             {
-                string sss = "";
-                if (Action == CurrentAction.Name) sss = "Click to name";
-                if (Action == CurrentAction.Connecting) sss = ActionElement == null ? "Select output" : "Select input";
-                if (Action == CurrentAction.Placing) sss = "Click to place";
-                if (Action == CurrentAction.ModifyIC) sss = "Click on an IC to modify";
-                if (Action == CurrentAction.Remove) sss = "Click to remove";
-                if (Action == CurrentAction.Disconnect) sss = "Click on a connection to remove";
-                if (Action == CurrentAction.SegmentsClear) sss = "Click on a connection to clear its segments";
-                if (Action == CurrentAction.SegmentAdd) sss = "Click a point on a connection to segment";
+                string status = "";
+                if (Action == CurrentAction.Name) status = "Click to name";
+                if (Action == CurrentAction.Connecting) status = ActionElement == null ? "Select output" : "Select input";
+                if (Action == CurrentAction.Placing) status = "Click to place";
+                if (Action == CurrentAction.ModifyIC) status = "Click on an IC to modify";
+                if (Action == CurrentAction.Remove) status = "Click to remove";
+                if (Action == CurrentAction.Disconnect) status = "Click on a connection to remove";
+                if (Action == CurrentAction.SegmentsClear) status = "Click on a connection to clear its segments";
+                if (Action == CurrentAction.SegmentAdd) status = "Click a point on a connection to segment";
 
-                if (sss != "") using (Font font = new Font("Arial", 14)) RenderBmp_g.DrawString(sss, font, Brushes.Black, (int)(ShowRegion_Point.X / MagnificationFactor), (int)(ShowRegion_Point.Y / MagnificationFactor));
+                if (status != "") using (Font font = new Font("Arial", 14)) RenderBmp_g.DrawString(status, font, Brushes.Black, (int)(ShowRegion_Point.X / MagnificationFactor), (int)(ShowRegion_Point.Y / MagnificationFactor));
             }
 
             // Done, represent
@@ -1218,35 +1218,35 @@ namespace CircuitDesigner
         /// <summary>
         /// Draw (used for both redraw and saving)
         /// </summary>
-        public void DrawCircuit(Graphics RenderBmp_g, Pen Redpen, Pen Blackpen)
+        public void DrawCircuit(Graphics g, Pen Redpen, Pen Blackpen)
         {
             foreach (Elements.Element el in GraphElements)
             {
                 bool bSelected = Mode == Modes.Build && SelectedElements.Contains(el);
                 // In Use mode, an element is highlighted when it is on. In Build mode, it is
                 // highlighted when it is selected.
-                el.Render(RenderBmp_g, Mode == Modes.Use && el.IsOn ? true : bSelected);
+                el.Render(g, Mode == Modes.Use && el.IsOn ? true : bSelected);
                 
                 for (int ii = 0; ii < el.InputPoints.Count && ii < el.Inputs.Count; ii++)
                     if (el.Inputs[ii] != null)
                     {
                         Point P = el.InputPoints[ii];
-                        RenderBmp_g.DrawRectangle((Mode == Modes.Use && el.IsOn) ? Redpen : Blackpen, P.X + el.point.X - 3, P.Y + el.point.Y - 3, 6, 6);
+                        g.DrawRectangle((Mode == Modes.Use && el.IsOn) ? Redpen : Blackpen, P.X + el.point.X - 3, P.Y + el.point.Y - 3, 6, 6);
                     }
                 for (int ii = 0; ii < el.OutputPoints.Count && ii < el.Outputs.Count; ii++)
                     if (el.Outputs[ii] != null)
                     {
                         Point P = el.OutputPoints[ii];
-                        RenderBmp_g.DrawRectangle((Mode == Modes.Use && el.IsOn) ? Redpen : Blackpen, P.X + el.point.X - 3, P.Y + el.point.Y - 3, 6, 6);
+                        g.DrawRectangle((Mode == Modes.Use && el.IsOn) ? Redpen : Blackpen, P.X + el.point.X - 3, P.Y + el.point.Y - 3, 6, 6);
                     }
 
                 if (el.Name != "" && el.GetType() != typeof(Elements.Label))
-                    using (Font font = new Font("Arial", 12)) RenderBmp_g.DrawString(el.Name, font, Brushes.Black, el.point.X - el.extents.X / 2, el.point.Y - el.extents.Y / 2);
+                    using (Font font = new Font("Arial", 12)) g.DrawString(el.Name, font, Brushes.Black, el.point.X - el.extents.X / 2, el.point.Y - el.extents.Y / 2);
             }
             foreach (Elements.Connection con in Connections)
             {
                 bool bSelected = Mode == Modes.Build && (SelectedElements.Contains(con.A) || SelectedElements.Contains(con.B));
-                con.Render(RenderBmp_g, Mode == Modes.Use && con.IsOn || bSelected || SelectedConnection == con);
+                con.Render(g, Mode == Modes.Use && con.IsOn || bSelected || SelectedConnection == con);
             }
         }
         /// <summary>
@@ -1277,7 +1277,7 @@ namespace CircuitDesigner
             SetMode_Build();
 
             // Remove empty name labels
-            int IterX = -1, IterY = -1;
+            int minx = -1, miny = -1;
             for (int ii = 0; ii < GraphElements.Count; ii++)
                 if (GraphElements[ii].GetType() == typeof(Elements.Label) && GraphElements[ii].Name.Trim() == "")
                     GraphElements.RemoveAt(ii--);
@@ -1285,14 +1285,14 @@ namespace CircuitDesigner
             // Find smallest x/y at top-left of any item in the circuit
             foreach (Elements.Element el in GraphElements)
             {
-                if (el.point.X - el.extents.X < IterX || IterX == -1) IterX = el.point.X - el.extents.X;
-                if (el.point.Y - el.extents.Y < IterY || IterY == -1) IterY = el.point.Y - el.extents.Y;
+                if (el.point.X - el.extents.X < minx || minx == -1) minx = el.point.X - el.extents.X;
+                if (el.point.Y - el.extents.Y < miny || miny == -1) miny = el.point.Y - el.extents.Y;
             }
             foreach (Elements.Connection con in Connections)
                 for (int ii = 0; ii < con.Keypoints.Count; ii++)
                 {
-                    if (con.Keypoints[ii].X < IterX || IterX == -1) IterX = con.Keypoints[ii].X;
-                    if (con.Keypoints[ii].Y < IterY || IterY == -1) IterY = con.Keypoints[ii].Y;
+                    if (con.Keypoints[ii].X < minx || minx == -1) minx = con.Keypoints[ii].X;
+                    if (con.Keypoints[ii].Y < miny || miny == -1) miny = con.Keypoints[ii].Y;
                 }
 
             //
@@ -1304,8 +1304,8 @@ namespace CircuitDesigner
                 for (int ii = 0; ii < con.Keypoints.Count; ii++)
                 {
                     // Apply difference and sort both parts to grid
-                    Point GridPoint = new Point(SnapTo(con.A.point.X - IterX, GridSize.X) + GridSize.X * 2,
-                                                        SnapTo(con.A.point.Y - IterY, GridSize.Y) + GridSize.Y * 2);
+                    Point GridPoint = new Point(SnapTo(con.A.point.X - minx, GridSize.X) + GridSize.X * 2,
+                                                        SnapTo(con.A.point.Y - miny, GridSize.Y) + GridSize.Y * 2);
                     Size Offset = new Size(GridPoint.X - con.A.point.X, GridPoint.Y - con.A.point.Y);
                     con.Keypoints[ii] = Point.Add(con.Keypoints[ii], Offset);
                 }
@@ -1315,8 +1315,8 @@ namespace CircuitDesigner
             {
                 // This matches the keypoint offset: the top-left is moved to the origin plus a
                 // margin of two grid cells, then snapped.
-                el.point.X = SnapTo(el.point.X - IterX + GridSize.X * 2, GridSize.X);
-                el.point.Y = SnapTo(el.point.Y - IterY + GridSize.Y * 2, GridSize.Y);
+                el.point.X = SnapTo(el.point.X - minx + GridSize.X * 2, GridSize.X);
+                el.point.Y = SnapTo(el.point.Y - miny + GridSize.Y * 2, GridSize.Y);
             }
 
             // Round all elements to have minimal keypoints

@@ -197,33 +197,33 @@ namespace CircuitDesigner
                 }
             }
             strBuilder.AppendLine();
-            int indx = 0;
+            int column = 0;
             do
             {
-                indx = 0;
-                int tmp = 0;
+                column = 0;
+                int padding = 0;
                 for (int i = 0; i < inputs.Count; i++)
                 {
                     // Each value is right-aligned under its header: the header width minus one
                     // space, then one digit.
-                    tmp = StringLengths[indx++] - 1;
-                    for (int j = 0; j < tmp; j++)
+                    padding = StringLengths[column++] - 1;
+                    for (int j = 0; j < padding; j++)
                     {
                         strBuilder.Append(' ');
                     }
                     strBuilder.Append(inputs[i].IsOn);
                 }
                 strBuilder.Append(' ');
-                tmp = StringLengths[indx++] - 1;
-                for (int j = 0; j < tmp; j++)
+                padding = StringLengths[column++] - 1;
+                for (int j = 0; j < padding; j++)
                 {
                     strBuilder.Append(' ');
                 }
                 List<int> outputs = RunPerm(inputs, elements, connections);
                 for (int i = 0; i < outputs.Count; i++)
                 {
-                    tmp = StringLengths[indx++] - 1;
-                    for (int j = 0; j < tmp; j++)
+                    padding = StringLengths[column++] - 1;
+                    for (int j = 0; j < padding; j++)
                     {
                         strBuilder.Append(' ');
                     }

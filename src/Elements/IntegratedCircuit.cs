@@ -299,7 +299,7 @@ namespace CircuitDesigner.Elements
         public bool mem_on;
         public bool in_on;
         private bool saved_state;
-        private bool saved_state2;
+        private bool saved_in_on;
         /// <summary>
         /// Both the bit and the last seen T level are restored. Without in_on, a held-high T could
         /// toggle again after a rollback.
@@ -307,14 +307,14 @@ namespace CircuitDesigner.Elements
         public override void RestoreTransientState()
         {
             mem_on = saved_state;
-            in_on = saved_state2;
+            in_on = saved_in_on;
             base.RestoreTransientState();
         }
 
         public override void SaveTransientState()
         {
             saved_state = mem_on;
-            saved_state2 = in_on;
+            saved_in_on = in_on;
             base.SaveTransientState();
         }
 
@@ -371,7 +371,7 @@ namespace CircuitDesigner.Elements
         public bool mem_on;
         public bool in_on;
         private bool saved_state;
-        private bool saved_state2;
+        private bool saved_in_on;
         /// <summary>
         /// The bit and the last clocked D level are restored together, so edge detection resumes
         /// where it left off.
@@ -379,14 +379,14 @@ namespace CircuitDesigner.Elements
         public override void RestoreTransientState()
         {
             mem_on = saved_state;
-            in_on = saved_state2;
+            in_on = saved_in_on;
             base.RestoreTransientState();
         }
 
         public override void SaveTransientState()
         {
             saved_state = mem_on;
-            saved_state2 = in_on;
+            saved_in_on = in_on;
             base.SaveTransientState();
         }
 
