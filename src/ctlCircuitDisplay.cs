@@ -26,8 +26,8 @@ namespace CircuitDesigner
         private Graphics RenderBmp_g;
 
         // For connections
-        private int SelIndex = -1;  // Output vector index
-        private int DestIndex = -1; // Input vector index
+        private int InputIndex = -1;  // Input vector index
+        private int OutputIndex = -1; // Output vector index
 
         // Circuit simulation
         private enum Modes
@@ -86,9 +86,9 @@ namespace CircuitDesigner
             
             myMainContextMenu.MenuItems.Add(new MenuItem("-"));
 
-            MenuItem mObjPlaceText = new MenuItem("Rename...");
-            mObjPlaceText.Click += new EventHandler(this.MenuRename_Click);
-            myMainContextMenu.MenuItems.Add(mObjPlaceText);
+            MenuItem mObjRename = new MenuItem("Rename...");
+            mObjRename.Click += new EventHandler(this.MenuRename_Click);
+            myMainContextMenu.MenuItems.Add(mObjRename);
 
             MenuItem mObjRemove = new MenuItem("Remove");
             mObjRemove.Click += new EventHandler(this.MenuRemove_Click);
@@ -410,7 +410,7 @@ namespace CircuitDesigner
         public void MenuConnect_Click(Object sender, EventArgs e)
         {
             Action = CurrentAction.Connecting;
-            SelIndex = DestIndex = -1;
+            InputIndex = OutputIndex = -1;
             ActionElement = null; 
             Redraw(); 
         }
@@ -883,8 +883,8 @@ namespace CircuitDesigner
                                                 }
 
                                                 // Connection
-                                                DestIndex = ic.OutputFields.IndexOf(frm.SelectedField);
-                                                if (DestIndex == -1)
+                                                OutputIndex = ic.OutputFields.IndexOf(frm.SelectedField);
+                                                if (OutputIndex == -1)
                                                 {
                                                     ActionElement = null;
                                                     break;
@@ -925,8 +925,8 @@ namespace CircuitDesigner
                                             }
 
                                             // Connection
-                                            SelIndex = ic.InputFields.IndexOf(frm.SelectedField);
-                                            if (SelIndex == -1)
+                                            InputIndex = ic.InputFields.IndexOf(frm.SelectedField);
+                                            if (InputIndex == -1)
                                             {
                                                 closestElement = null;
                                                 break;
@@ -939,15 +939,15 @@ namespace CircuitDesigner
 
                                 // Valid input
                                 if (closestElement != null && ActionElement != null &&
-                                    (closestElement.Inputs.Count < closestElement.InputPoints.Count || SelIndex != -1) &&
-                                     (ActionElement.Outputs.Count < ActionElement.OutputPoints.Count || DestIndex != -1))
+                                    (closestElement.Inputs.Count < closestElement.InputPoints.Count || InputIndex != -1) &&
+                                     (ActionElement.Outputs.Count < ActionElement.OutputPoints.Count || OutputIndex != -1))
                                 {
-                                    Connections.Add(new Elements.Connection(ActionElement, closestElement, DestIndex, SelIndex));
+                                    Connections.Add(new Elements.Connection(ActionElement, closestElement, OutputIndex, InputIndex));
                                     Action = CurrentAction.None;
                                     ActionElement = null;
                                     // The field indices are reset so the next connection cannot
                                     // reuse this one's IC field choice.
-                                    SelIndex = DestIndex = -1;
+                                    InputIndex = OutputIndex = -1;
                                 }
                             }
                         }
