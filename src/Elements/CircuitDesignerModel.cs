@@ -391,19 +391,13 @@ namespace CircuitDesigner.Elements
                 {
                     float d = (ap.X * ap.X) + (ap.Y * ap.Y);
                     // A point sitting exactly on a vertex gives a zero distance, which counts as a hit.
-                    if (d >= 0)
-                    {
-                        MinDist = Math.Min(MinDist, (float)Math.Sqrt(d));
-                    }
+                    MinDist = Math.Min(MinDist, (float)Math.Sqrt(d));
                 }
                 else if (proj >= 1.0f)
                 {
                     ap = Point.Subtract(pt, new Size(b));
                     float d = (ap.X * ap.X) + (ap.Y * ap.Y);
-                    if (d >= 0)
-                    {
-                        MinDist = Math.Min(MinDist, (float)Math.Sqrt(d));
-                    }
+                    MinDist = Math.Min(MinDist, (float)Math.Sqrt(d));
                 }
                 else
                 {
